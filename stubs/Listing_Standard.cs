@@ -17,9 +17,14 @@ namespace Verse
             queuedClicks.Add(label);
         }
 
-        private static bool TakeClick(string label)
+        /// <summary>
+        /// Prints the control's line, marked when a queued click on it is taken.
+        /// </summary>
+        private static bool Draw(string state, string label)
         {
-            return queuedClicks.Remove(label);
+            bool clicked = queuedClicks.Remove(label);
+            Console.WriteLine(state + label + (clicked ? "  <- click" : ""));
+            return clicked;
         }
 
         public void Begin(UnityEngine.Rect rect)
@@ -47,14 +52,12 @@ namespace Verse
 
         public bool RadioButton(string label, bool chosen)
         {
-            Console.WriteLine((chosen ? "(*) " : "( ) ") + label);
-            return TakeClick(label);
+            return Draw(chosen ? "(*) " : "( ) ", label);
         }
 
         public void CheckboxLabeled(string label, ref bool checkOn)
         {
-            Console.WriteLine((checkOn ? "[x] " : "[ ] ") + label);
-            if (TakeClick(label))
+            if (Draw(checkOn ? "[x] " : "[ ] ", label))
             {
                 checkOn = !checkOn;
             }
@@ -62,8 +65,7 @@ namespace Verse
 
         public bool ButtonText(string label)
         {
-            Console.WriteLine("<" + label + ">");
-            return TakeClick(label);
+            return Draw(">> ", label);
         }
     }
 }

@@ -22,7 +22,7 @@ namespace BetterGravshipBoarding.Tests
     public class BoardingTests
     {
         static readonly string Folder = Path.Combine(Path.GetTempPath(), "BetterGravshipBoardingTests-" + Guid.NewGuid().ToString("N"));
-        static readonly BetterGravshipBoardingMod Mod;
+        static readonly BetterGravshipBoardingMod HostMod;
         static readonly string LoadedAtStart;
 
         static BoardingTests()
@@ -31,7 +31,7 @@ namespace BetterGravshipBoarding.Tests
             File.WriteAllText(Path.Combine(Folder, "BetterGravshipBoardingSettings.xml"),
                 "<SettingsBlock><colonistMode>AllBoard</colonistMode><animalsDefaultOff>False</animalsDefaultOff>" +
                 "<rememberedColonistIds><li>Pawn_Ann</li></rememberedColonistIds></SettingsBlock>");
-            Mod = new BetterGravshipBoardingMod(new ModContentPack(Folder));
+            HostMod = new BetterGravshipBoardingMod(new ModContentPack(Folder));
             LoadedAtStart = Describe(BetterGravshipBoardingMod.Settings);
         }
 
@@ -43,7 +43,7 @@ namespace BetterGravshipBoarding.Tests
 
         static BetterGravshipBoardingSettings LoadFrom(string folder)
         {
-            return new Verse.Mod(new ModContentPack(folder)).GetSettings<BetterGravshipBoardingSettings>();
+            return new Mod(new ModContentPack(folder)).GetSettings<BetterGravshipBoardingSettings>();
         }
 
         static BetterGravshipBoardingSettings Use(ColonistBoardingDefaultMode mode, params string[] remembered)
@@ -87,12 +87,12 @@ namespace BetterGravshipBoarding.Tests
         public void SettingsPageSetsTheModeFlipsBoxesAndClearsTheList()
         {
             BetterGravshipBoardingSettings settings = Use(ColonistBoardingDefaultMode.NoneBoard, "Pawn_Ann");
-            Assert.Equal("Better Gravship Boarding", Mod.SettingsCategory());
+            Assert.Equal("Better Gravship Boarding", HostMod.SettingsCategory());
 
             Listing_Standard.QueueClick("记住上一次登船选择");
             Listing_Standard.QueueClick("机械师控制的机械族默认不上船");
             Listing_Standard.QueueClick("清除记住的殖民者名单");
-            Mod.DoSettingsWindowContents(new Rect(0, 0, 600, 400));
+            HostMod.DoSettingsWindowContents(new Rect(0, 0, 600, 400));
 
             Assert.Equal("RememberLast True False []", Describe(settings));
             Assert.Equal("RememberLast True False []", Describe(LoadFrom(Folder)));
