@@ -19,11 +19,9 @@ namespace BetterGravshipBoarding
     public static class Patch_RitualRoleAssignments_FillPawns
     {
         // 通过反射访问的原版字段
+        // Both fields are looked up once when the class loads; a null AllPawnsField disables both
+        // the filtering and the restore.
         static readonly FieldInfo AllPawnsField = AccessTools.Field(typeof(RitualRoleAssignments), "allPawns");
-        /// <summary>
-        /// Both fields are looked up once when the class loads; a null AllPawnsField disables both
-        /// the filtering and the restore.
-        /// </summary>
         static readonly FieldInfo SelectedPawnField = AccessTools.Field(typeof(RitualRoleAssignments), "selectedPawn");
 
         // 在 FillPawns 之前：
