@@ -142,8 +142,7 @@ namespace BetterGravshipBoarding
 
             // Example: remembered {A}, free colonists A and B, neither selected, required nor
             // forced: A is kept and B is filtered out.
-            string id = pawn.GetUniqueLoadID();
-            return rememberedIds.Contains(id);
+            return rememberedIds.Contains(pawn.GetUniqueLoadID());
         }
 
         /// <summary>
@@ -204,8 +203,7 @@ namespace BetterGravshipBoarding
                     continue;
                 }
 
-                string id = pawn.GetUniqueLoadID();
-                if (!remembered.Contains(id))
+                if (!remembered.Contains(pawn.GetUniqueLoadID()))
                 {
                     toRemove.Add(pawn);
                 }
